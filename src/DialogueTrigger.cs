@@ -35,6 +35,8 @@ public class DialogueTrigger : MonoBehaviour
                 return;
             }
 
+            index = 0;
+            playerShip = FindObjectOfType<PlayerShip>();
             if (lockPlayer)
             {
                 LockPlayer(true);
