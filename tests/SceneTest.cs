@@ -35,6 +35,28 @@ public abstract class SceneTest
         return box;
     }
 
+    // Steps physics-sized frames.
+    protected static void Run(float seconds)
+    {
+        Host.Step(0.02f, (int)(seconds / 0.02f + 0.5f));
+    }
+
+    protected static void Ground()
+    {
+        Box("Ground", new Vector3(0f, -0.5f, 0f), new Vector3(60f, 1f, 60f));
+    }
+
+    // A Motor whose capsule stands on the transform's position, as Motor expects.
+    protected static Motor Actor<T>(Vector3 position, string tag = "Player") where T : Component, new()
+    {
+        GameObject actor = Host.Create("Actor", null, tag);
+        actor.transform.position = position;
+        Host.Add<T>(actor);
+        Motor motor = actor.GetComponent<Motor>();
+        motor.CapsuleCollider.center = new Vector3(0f, 1f, 0f);
+        return motor;
+    }
+
     // What the engine prints while the action runs: played clips among it.
     protected static string Printed(Action action)
     {
