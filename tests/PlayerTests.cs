@@ -41,6 +41,10 @@ public class PlayerTests : SceneTest
         Run(0.1f);
         Assert.False(motor.IsGrounded);
         Assert.True(motor.transform.position.y > 0.2f);
+        float rising = motor.VerticalVelocity;
+        Input.PressButton("Jump");
+        Run(0.02f);
+        Assert.True(motor.VerticalVelocity < rising);
     }
 
     [Fact]

@@ -135,10 +135,11 @@ namespace UnityEngine
             }
         }
 
+        // As Unity, a hair below zero stays there rather than turning into 360.
         private static float Wrap(float radians)
         {
             float degrees = radians * Mathf.Rad2Deg % 360f;
-            return degrees < 0f ? degrees + 360f : degrees;
+            return degrees < -0.005f ? degrees + 360f : degrees;
         }
 
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
