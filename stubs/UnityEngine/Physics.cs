@@ -117,7 +117,7 @@ namespace UnityEngine
         public bool freezeRotation;
         public bool useGravity = true;
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public Vector3 position { get { return transform.position; } }
 
         public void MovePosition(Vector3 position)
         {
