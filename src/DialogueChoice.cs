@@ -78,6 +78,7 @@ public class DialogueChoice : MonoBehaviour
         UpdateNames();
         // Reset before the coroutine starts, otherwise an earlier pick would be read at once.
         DialogueBox.Instance.SetChoice(-2);
+        isCorrect = false;
         for (int i = 0; i < choices; i++)
         {
             button[i].gameObject.SetActive(true);
@@ -111,7 +112,7 @@ public class DialogueChoice : MonoBehaviour
             if (correctChoice == buttonText[index])
             {
                 enableDisabler.StartEnableDisable();
-                // Nothing in this class sets it back to false after Start.
+                // ShowMultipleChoice sets it back to false for each new question.
                 isCorrect = true;
                 if (SecondaryInteraction == null)
                 {

@@ -74,7 +74,7 @@ public class DialogueInteraction : Interaction
             DialogueBox.Instance.Finished -= OnFinish;
             GameObject.Find("UI").GetComponent<ScreenFader>().EndGame();
         }
-        else if (lastInteraction == true || !dialogueChoice.IsCorrect())
+        else if (lastInteraction == true || dialogueChoice == null || !dialogueChoice.IsCorrect())
         {
             interactor.canInteract = true;
             if (lockPlayer)

@@ -48,22 +48,22 @@ public class EnableDisabler : MonoBehaviour
     }
 
     /// <summary>
-    /// Objects turn off as the first fade begins and turn on only after both waits; with waitTime 1
-    /// that is about 2 seconds later.
+    /// Objects switch once the fade out has had waitTime to darken the screen, before it fades back
+    /// in.
     /// </summary>
     private IEnumerator DisableEnable()
     {
         screenFader.BeginFade(1);
+        yield return new WaitForSeconds(waitTime);
         foreach (GameObject comp in disableComponents)
         {
             comp.SetActive(false);
         }
-        yield return new WaitForSeconds(waitTime);
-        screenFader.BeginFade(-1);
-        yield return new WaitForSeconds(waitTime);
         foreach (GameObject comp in enableComponents)
         {
             comp.SetActive(true);
         }
+        screenFader.BeginFade(-1);
+        yield return new WaitForSeconds(waitTime);
     }
 }

@@ -607,7 +607,7 @@ public class Motor : MonoBehaviour
                 }
 
                 //If facing target
-                if (transform.rotation == rotateTarget && (head == null || head.rotation == headRotateTarget))
+                if (transform.rotation == rotateTarget && (head == null || head.rotation == rotateTarget * headRotateTarget))
                 {
                     //Stop if requested
                     if (stopTrackingTargetOnSight)
@@ -926,10 +926,10 @@ public class Motor : MonoBehaviour
                         newWaypoints.Add(corners[j]);
                     }
                 }
-                //Do not skip start
+                //Do not skip start; a failed path has no corners, so walk straight to the waypoint
                 else
                 {
-                    newWaypoints.Add(corners[0]);
+                    newWaypoints.Add(corners.Length > 0 ? corners[0] : endPosition);
                 }
                 startPosition = endPosition;
             }
@@ -1047,6 +1047,10 @@ public class Motor : MonoBehaviour
         verticalVelocity = velocity;
         this.gravity = gravity;
         this.terminalVelocity = terminalVelocity;
+        if (isGrounded && Grounded != null)
+        {
+            Grounded(false);
+        }
         // Cleared here, but UpdatedGrounded re-checks every tick and, while vertical speed is
         // positive, keeps it false anyway.
         isGrounded = false;

@@ -56,6 +56,17 @@ public class DialogueTests : SceneTest
         Assert.True(walker.enabled);
         Host.Step(0.25f);
         Assert.Equal("Talk to Guard", scene.prompt.text);
+
+        // Without a choice, a dialogue that is not the last interaction frees the player too.
+        scene.dialogue.lastInteraction = false;
+        Press("Interact");
+        Wait(1f);
+        Press("Submit");
+        Wait(1f);
+        Press("Submit");
+        Assert.True(scene.interactor.canInteract);
+        Assert.True(walker.enabled);
+        Assert.Null(GameObject.Find("Dialogue"));
     }
 
     [Fact]
@@ -89,12 +100,12 @@ public class DialogueTests : SceneTest
         Host.Step(0.25f);
         Assert.Null(GameObject.Find("Button1"));
         Assert.True(scene.choice.IsCorrect());
-        Assert.Null(GameObject.Find("Gate"));
+        Assert.NotNull(GameObject.Find("Gate"));
         Wait(1f);
         Assert.Equal("The gate is yours.", scene.dialogueBox.lineText.text);
-        Assert.Null(GameObject.Find("Open Gate"));
-        Wait(1f);
+        Assert.Null(GameObject.Find("Gate"));
         Assert.NotNull(GameObject.Find("Open Gate"));
+        Wait(1f);
 
         Press("Submit");
         Assert.Equal(2, scene.dialogue.gameObject.layer);
@@ -159,13 +170,13 @@ public class DialogueTests : SceneTest
         EnableDisabler switcher = scene.dialogue.GetComponent<EnableDisabler>();
         Host.Step(0.25f);
         switcher.StartEnableDisable();
-        Assert.Null(GameObject.Find("Gate"));
+        Assert.NotNull(GameObject.Find("Gate"));
         Wait(1f);
         Assert.Equal(1f, scene.fader.fadeImage.color.a);
-        Assert.Null(GameObject.Find("Open Gate"));
+        Assert.Null(GameObject.Find("Gate"));
+        Assert.NotNull(GameObject.Find("Open Gate"));
         Wait(1f);
         Assert.Equal(0f, scene.fader.fadeImage.color.a);
-        Assert.NotNull(GameObject.Find("Open Gate"));
 
         switcher.enableFade = false;
         switcher.enableComponents = new GameObject[] { scene.gate };

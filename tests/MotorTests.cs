@@ -96,7 +96,7 @@ public class MotorTests : SceneTest
             highest = System.MathF.Max(highest, motor.transform.position.y);
         }
         Assert.InRange(highest, 0.75f, 0.85f);
-        Assert.Equal(new List<bool> { true }, grounded);
+        Assert.Equal(new List<bool> { false, true }, grounded);
         Assert.True(motor.IsGrounded);
         Assert.Equal(0f, motor.transform.position.y, 3);
     }
@@ -147,6 +147,15 @@ public class MotorTests : SceneTest
         Run(5f);
         Assert.InRange(motor.transform.eulerAngles.y, 179.5f, 180.5f);
         target.position = new Vector3(-5f, 0f, 0f);
+        Run(5f);
+        Assert.InRange(motor.transform.eulerAngles.y, 269.5f, 270.5f);
+
+        // With a head, tracking that stops on sight stops while the body faces away from +z.
+        motor.head = Host.Create("Head", motor.transform).transform;
+        Run(0.1f);
+        motor.TrackTarget(target, true);
+        Run(1f);
+        target.position = new Vector3(0f, 0f, 5f);
         Run(5f);
         Assert.InRange(motor.transform.eulerAngles.y, 269.5f, 270.5f);
     }
