@@ -64,6 +64,5 @@ public class EnableDisabler : MonoBehaviour
             comp.SetActive(true);
         }
         screenFader.BeginFade(-1);
-        yield return new WaitForSeconds(waitTime);
     }
 }
