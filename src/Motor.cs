@@ -224,7 +224,7 @@ public class Motor : MonoBehaviour
 
     private void FixedUpdate()
     {
-        UpdatedGrounded();
+        UpdateGrounded();
         UpdateMove();
         UpdateRotation();
     }
@@ -233,7 +233,7 @@ public class Motor : MonoBehaviour
 
     #region Update
 
-    private void UpdatedGrounded()
+    private void UpdateGrounded()
     {
         //Skip if moving upwards
         if (this.verticalVelocity > 0)
@@ -242,7 +242,7 @@ public class Motor : MonoBehaviour
             return;
         }
 
-        bool isJustGrounded = isGrounded;
+        bool wasGrounded = isGrounded;
         isGrounded = false;
 
         Vector3 rayOrigin = transform.position + groundCheckOffset;
@@ -261,7 +261,7 @@ public class Motor : MonoBehaviour
             }
         }
 
-        if (isJustGrounded != isGrounded)
+        if (wasGrounded != isGrounded)
         {
             // On the tick the actor lands, it snaps down onto the hit point. hit only holds valid
             // data here because isGrounded can only become true after a hit.
@@ -270,7 +270,7 @@ public class Motor : MonoBehaviour
                 transform.position = hit.point;
             }
 
-            if (isJustGrounded != isGrounded)
+            if (wasGrounded != isGrounded)
             {
                 if (Grounded != null)
                 {
@@ -458,8 +458,7 @@ public class Motor : MonoBehaviour
 
         //Target velocity
         targetPlanarVelocity = planarDirectionToWaypoint * moveSpeed;
-        // Despite its name, this holds the planar move speed, not a rotation speed.
-        float targetRotateSpeed = targetPlanarVelocity.magnitude;
+        float targetMoveSpeed = targetPlanarVelocity.magnitude;
 
         //Slow down on arrival at waypoint using waypointArrivalDeceleration
         if (waypointIndex == waypoints.Length - 1)
@@ -471,7 +470,7 @@ public class Motor : MonoBehaviour
                 // most 2 m/s, which shrinks toward zero near the end.
                 float safeStopSpeed = distanceToWaypoint / waypointArrivalDeceleration;
                 distanceToWaypointStop = Mathf.Min(distanceToWaypointStop, safeStopSpeed);
-                targetRotateSpeed = Mathf.Min(targetRotateSpeed, safeStopSpeed);
+                targetMoveSpeed = Mathf.Min(targetMoveSpeed, safeStopSpeed);
             }
 
             //Precise waypoint arrival compensation
@@ -491,16 +490,16 @@ public class Motor : MonoBehaviour
                             distanceToWaypointStop = distanceToWaypoint / Time.deltaTime;
                         }
 
-                        float distanceToWaypointMove = targetRotateSpeed * Time.deltaTime;
+                        float distanceToWaypointMove = targetMoveSpeed * Time.deltaTime;
                         if (distanceToWaypoint < distanceToWaypointMove)
                         {
-                            targetRotateSpeed = distanceToWaypoint / Time.deltaTime;
+                            targetMoveSpeed = distanceToWaypoint / Time.deltaTime;
                         }
                     }
                     else
                     {
                         distanceToWaypointStop = 0f;
-                        targetRotateSpeed = 0f;
+                        targetMoveSpeed = 0f;
                     }
                 }
             }
@@ -511,7 +510,7 @@ public class Motor : MonoBehaviour
         planarVelocity += waypointRemovedStop;
 
         //Apply target velocity
-        targetPlanarVelocity = planarDirectionToWaypoint * targetRotateSpeed;
+        targetPlanarVelocity = planarDirectionToWaypoint * targetMoveSpeed;
     }
 
     #endregion Waypoints
@@ -1051,7 +1050,7 @@ public class Motor : MonoBehaviour
         {
             Grounded(false);
         }
-        // Cleared here, but UpdatedGrounded re-checks every tick and, while vertical speed is
+        // Cleared here, but UpdateGrounded re-checks every tick and, while vertical speed is
         // positive, keeps it false anyway.
         isGrounded = false;
     }
