@@ -79,14 +79,14 @@ public class Motor : MonoBehaviour
     // Components
     private new Rigidbody rigidbody;
     private NavMeshAgent navMeshAgent;
-    new private CapsuleCollider capsuleCollider;
+    private CapsuleCollider capsuleCollider;
 
     [Header("Head")]
     public Transform head;
     public float minHeadTurnDegree = -90f;
     public float maxHeadTurnDegree = 90f;
 
-    private Vector3 currentVelocity = Vector2.zero;
+    private Vector3 currentVelocity = Vector3.zero;
     private Vector2 planarVelocity = Vector2.zero;
     private Vector2 targetPlanarVelocity = Vector2.zero;
     private Vector3[] lastVelocities;
@@ -249,7 +249,7 @@ public class Motor : MonoBehaviour
         RaycastHit hit;
         // The ray starts groundCheckBuffer above the capsule's bottom and reaches groundCheckRange
         // below it. For example, with buffer 0.2 and range 0.2 the ray is 0.4 long.
-        if (Physics.Raycast(rayOrigin, -Vector3.up, out hit, groundCheckDistance, (int) groundLayers))
+        if (Physics.Raycast(rayOrigin, -Vector3.up, out hit, groundCheckDistance, groundLayers))
         {
             float slopeAngle = Vector3.Angle(hit.normal, Vector3.up);
 
@@ -270,12 +270,9 @@ public class Motor : MonoBehaviour
                 transform.position = hit.point;
             }
 
-            if (wasGrounded != isGrounded)
+            if (Grounded != null)
             {
-                if (Grounded != null)
-                {
-                    Grounded(isGrounded);
-                }
+                Grounded(isGrounded);
             }
         }
 
@@ -661,7 +658,7 @@ public class Motor : MonoBehaviour
         //Rotate head by velocity
         if (head != null)
         {
-            float headAngle = head.transform.localEulerAngles.x;
+            float headAngle = head.localEulerAngles.x;
             headAngle += (rotateVelocity.y + clampVelocity.y) * Time.deltaTime;
             // localEulerAngles returns values from 0 to 360. Remapping to -180 to 180 lets the min
             // and max limits (for example -90 to 90) compare correctly.
@@ -678,7 +675,7 @@ public class Motor : MonoBehaviour
                 targetRotateVelocity.y = 0f;
             }
 
-            head.transform.localEulerAngles = new Vector3(clampedHeadAngle, 0f, 0f);
+            head.localEulerAngles = new Vector3(clampedHeadAngle, 0f, 0f);
         }
 
         //Keep object straight
@@ -987,7 +984,7 @@ public class Motor : MonoBehaviour
         // surface still maps up onto it. It then searches down without limit.
         Vector3 origin = waypoint + Vector3.up * waypointOffset;
         RaycastHit hit;
-        if (Physics.Raycast(origin, Vector3.down, out hit, Mathf.Infinity, (int) groundLayers))
+        if (Physics.Raycast(origin, Vector3.down, out hit, Mathf.Infinity, groundLayers))
         {
             waypoint = hit.point;
         }
@@ -1019,10 +1016,10 @@ public class Motor : MonoBehaviour
 
     public void StopMoving(bool immediately)
     {
-        targetPlanarVelocity = Vector3.zero;
+        targetPlanarVelocity = Vector2.zero;
         if (immediately)
         {
-            planarVelocity = Vector3.zero;
+            planarVelocity = Vector2.zero;
         }
 
         //Regain control
