@@ -77,6 +77,6 @@ public class Spawner : MonoBehaviour {
     void OnDrawGizmos()
     {
         Gizmos.color = new Color(1, 0, 0, 0.25f);
-        Gizmos.DrawWireCube(transform.position, new Vector3(spawnRange.x,spawnRange.y,spawnRange.z));
+        Gizmos.DrawWireCube(transform.position, spawnRange);
     }
 }
