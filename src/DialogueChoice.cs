@@ -81,7 +81,7 @@ public class DialogueChoice : MonoBehaviour
         isCorrect = false;
         for (int i = 0; i < choices; i++)
         {
-            button[i].gameObject.SetActive(true);
+            button[i].SetActive(true);
         }
         this.speakerName = speakerName;
         StartCoroutine(WaitForChoice());
@@ -91,7 +91,7 @@ public class DialogueChoice : MonoBehaviour
     {
         for (int i = 0; i < choices; i++)
         {
-            button[i].gameObject.SetActive(false);
+            button[i].SetActive(false);
         }
     }
 
