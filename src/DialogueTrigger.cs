@@ -109,10 +109,10 @@ public class DialogueTrigger : MonoBehaviour
         }
         else
         {
-            UnityStandardAssets.Characters.FirstPerson.FirstPersonController player1 = FindObjectOfType<UnityStandardAssets.Characters.FirstPerson.FirstPersonController>();
-            if (player1 != null)
+            UnityStandardAssets.Characters.FirstPerson.FirstPersonController firstPersonController = FindObjectOfType<UnityStandardAssets.Characters.FirstPerson.FirstPersonController>();
+            if (firstPersonController != null)
             {
-                player1.enabled = !value;
+                firstPersonController.enabled = !value;
             }
         }
 
