@@ -168,7 +168,7 @@ namespace UnityEngine
             Ray ray = new Ray(origin, direction);
             hitInfo = new RaycastHit();
             float nearest = maxDistance;
-            foreach (Collider collider in Host.Colliders())
+            foreach (Collider collider in Host.Components<Collider>())
             {
                 float distance;
                 if ((layerMask & 1 << collider.gameObject.layer) != 0 && collider.Raycast(ray, nearest, out distance) && distance <= nearest)
