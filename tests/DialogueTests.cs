@@ -14,13 +14,18 @@ public class DialogueTests : SceneTest
         scene = new DemoScene();
     }
 
-    private void AnswerAfterTheLines(int choice)
+    private static void TalkThroughTheLines()
     {
         Press("Interact");
         Wait(1f);
         Press("Submit");
         Wait(1f);
         Press("Submit");
+    }
+
+    private void AnswerAfterTheLines(int choice)
+    {
+        TalkThroughTheLines();
         DialogueBox.Instance.SetChoice(choice);
         Wait(1f);
     }
@@ -59,11 +64,7 @@ public class DialogueTests : SceneTest
 
         // Without a choice, a dialogue that is not the last interaction frees the player too.
         scene.dialogue.lastInteraction = false;
-        Press("Interact");
-        Wait(1f);
-        Press("Submit");
-        Wait(1f);
-        Press("Submit");
+        TalkThroughTheLines();
         Assert.True(scene.interactor.canInteract);
         Assert.True(walker.enabled);
         Assert.Null(GameObject.Find("Dialogue"));
@@ -83,11 +84,7 @@ public class DialogueTests : SceneTest
     public void TheCorrectAnswerSwitchesTheGateStartsTheReplyAndHidesTheGuard()
     {
         Host.Step(0.25f);
-        Press("Interact");
-        Wait(1f);
-        Press("Submit");
-        Wait(1f);
-        Press("Submit");
+        TalkThroughTheLines();
         Assert.Equal("Friend", GameObject.Find("Button1").transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal("Foe", GameObject.Find("Button2").transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text);
         Assert.Null(GameObject.Find("Button3"));
